@@ -401,7 +401,7 @@ namespace EXPRO
 					return false;
 				}
 			}
-			else return EXPRO.BZ.BZ.Load(path, ref Base);
+			else return EXPRO.BZ.BZ.Load(path, out Base);
 		}
 		/// <summary>
 		/// Открытие базы знаний из файла

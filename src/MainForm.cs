@@ -32,7 +32,7 @@ namespace EXPRO
 			Text = "ExPRO";
 			IsMdiContainer = true;
 			KeyPreview = true;
-			WindowState = FormWindowState.Maximized;
+			Size = new System.Drawing.Size(900, 650);
 			KeyDown += delegate(object sender, KeyEventArgs e) { m.KeyDown(e); };
 			MainMenuStrip = menu;
 			Controls.Add(menu);

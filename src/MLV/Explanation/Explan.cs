@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using Controls;
 using System.Windows.Forms;

@@ -301,6 +301,7 @@ namespace EXPRO
 				numStr = 0;
 				e.HasMorePages = false;
 			}
+			printFont.Dispose();
   		}
 		#endregion Print
 
@@ -469,7 +470,11 @@ namespace EXPRO
 					OpenBZ = res;
 					
 					if (!OpenBZ) MessageBox.Show(lang.In("Can not open KNB"));
-					else Directory.SetCurrentDirectory(new FileInfo(path).Directory.FullName);
+					else
+					{
+						fileknb=path;
+						Directory.SetCurrentDirectory(new FileInfo(path).Directory.FullName);
+					}
 				}
 			}
 			catch
@@ -647,24 +652,22 @@ namespace EXPRO
 
 				if (saveFile.ShowDialog() == DialogResult.OK)
 				{
+					// Filter index 1 saves plain. Any other index first asks for a password, which is
+					// trimmed and must not be empty; a cancel writes nothing.
+					QuestionForm question = new QuestionForm("ExPRO", lang.In("SetPassword"));
+					question.ValidateText += delegate(object _sender, ValidateEventArgs _e) {
+						_e.Cancel = string.IsNullOrEmpty(question.Rezult.Trim());
+					};
+					if (saveFile.FilterIndex != 1 && question.ShowDialog() != DialogResult.OK) return;
 					// The chosen file is created or truncated before the base is written to it.
 					File.Create(saveFile.FileName).Close();
 					fileknb=saveFile.FileName;
-					// Filter index 1 saves plain. Any other index asks for a password, which is
-					// trimmed and must not be empty.
 					if (saveFile.FilterIndex == 1)
 					{
 						KNB.Save(fileknb);
 					} else {
-						QuestionForm question = new QuestionForm("ExPRO", lang.In("SetPassword"));
-						question.ValidateText += delegate(object _sender, ValidateEventArgs _e) {
-							_e.Cancel = string.IsNullOrEmpty(question.Rezult.Trim());
-						};
-						if (question.ShowDialog() == DialogResult.OK) {
-							KNB.CryptSave(fileknb, question.Rezult.Trim());
-						}
+						KNB.CryptSave(fileknb, question.Rezult.Trim());
 					}
-					// SaveCh is called even if the password prompt was cancelled.
 					ed.SaveCh(fileknb);
 				}
 			}

@@ -50,9 +50,11 @@ public class MainTests
 			Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
 			if (dialog == null) return;
 			seen.Add(dialog.Text);
-			TextBox box = Find<TextBox>(dialog);
-			if (box != null && queue.Count > 0) box.Text = queue.Dequeue();
-			if (dialog.AcceptButton != null) dialog.AcceptButton.PerformClick();
+			// A file dialog's second type and second box take the answer; null cancels
+			Control box = (Control)Find<TextBox>(dialog) ?? dialog.Controls.OfType<ComboBox>().ElementAtOrDefault(1);
+			if (box is ComboBox) Find<ComboBox>(dialog).SelectedIndex = 1;
+			if (box != null && queue.Count > 0 && (box.Text = queue.Dequeue()) == null) dialog.Close();
+			else if (dialog.AcceptButton != null) dialog.AcceptButton.PerformClick();
 			else dialog.Close();
 		};
 		Application.Idle += idle;
@@ -92,8 +94,12 @@ public class MainTests
 		m.NewRule();
 		m.SaveBase();
 		m.CloseBase();
-		Assert.True(m.OpenBase(path, "secret") && m.KNB.Rules.Count == 4);
-		m.CloseBase();
+		Assert.True(m.OpenBase(path, "secret") && m.KNB.Rules.Count == 4 && m.FileKNB == path);
+		m.NewRule();
+		// A cancelled password keeps the file and the change
+		Answering(m.SaveAs, null, path, null);
+		Assert.True(BZ.CryptLoad(path, out bz, "secret"));
+		Assert.Single(Answering(m.CloseBase));
 		Answering(() => Assert.False(m.OpenBase(path, "Secret")));
 	}
 

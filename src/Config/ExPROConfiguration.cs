@@ -9,8 +9,8 @@ namespace EXPRO.Config
 	/// </summary>
 	public static class ExPROConfiguration
 	{
-		private static EXPRO.Language.Language language = null;
-		private static Settings settings = null;
+		private static EXPRO.Language.Language language;
+		private static Settings settings;
 
 		public static Settings Settings
 		{

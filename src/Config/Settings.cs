@@ -13,7 +13,7 @@ namespace EXPRO.Config
 	{
 		public string Language = "English";
 		/// Font as FontConverter writes it; null is the default font
-		public string FontText = null;
+		public string FontText;
 		/// Recent bases and files, newest first
 		public List<string> Bases = new List<string>();
 		public List<string> Files = new List<string>();

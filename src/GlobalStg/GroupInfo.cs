@@ -10,7 +10,6 @@ namespace EXPRO.GlobalStg
 	public class GroupInfo
 	{
 		public string Name;
-		public string Path;
 
 		public static List<GroupInfo> Groups
 		{
@@ -20,8 +19,7 @@ namespace EXPRO.GlobalStg
 				foreach (string dir in Directory.GetDirectories(ExPROConfiguration.GetPathStorage()))
 				{
 					GroupInfo g = new GroupInfo();
-					g.Name = System.IO.Path.GetFileName(dir);
-					g.Path = dir;
+					g.Name = Path.GetFileName(dir);
 					res.Add(g);
 				}
 				return res;

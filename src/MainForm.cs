@@ -166,7 +166,7 @@ namespace EXPRO
 			ToolStripMenuItem window = Item("Window", null);
 			menu.MdiWindowListItem = window;
 			menu.Items.AddRange(new ToolStripItem[] { file, editor, consultation, patterns, settings, window,
-				SubMenu("Help", Item("Help", m.ShowHelp) ) });
+				SubMenu("Help", Item("Help", m.ShowHelp)) });
 			EnableBaseItems(m.OpenBZ);
 		}
 
